@@ -1,0 +1,10 @@
+namespace PelroVio {
+  /// <summary>
+  /// Each name picks how a bolt's path is drawn between its endpoints.
+  /// </summary>
+  public enum ElectricEffectType {
+    Line,
+    Bezier,
+    CatmullRom,
+  }
+}
