@@ -67,7 +67,7 @@ namespace GameStateManagementSample
                 Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
                 // TransitionAlpha feeds all three colour channels, so the image fades through
                 // black instead of turning transparent.
-                byte fade = TransitionAlpha;
+                float fade = TransitionAlpha;
 
                 spriteBatch.Begin();
                 spriteBatch.Draw(backgroundTexture, fullscreen, new Color(fade, fade, fade));

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -44,7 +43,7 @@ namespace GameStateManagementSample
             Size.X = graphic.Width;
             Size.Y = graphic.Height;
 
-            // Text positions depend on the font and on ai, so they are worked out again whenever
+            // Text positions depend on the font and on rectangle, so they are worked out again whenever
             // the size or front image changes.
             UpdateTextPos();
         }
@@ -145,8 +144,8 @@ namespace GameStateManagementSample
 
             // The icon and caption are centred as one group. Example: centre 100, icon 20 wide,
             // text 50 wide gives total 75, so the icon starts at 62.5.
-            front_graphic_pos = new Vector2(ai.Center.X, ai.Center.Y) - new Vector2(add_w + text_size.X, add_h) / 2;
-            textPosition = new Vector2(front_graphic_pos.X + add_w, ai.Center.Y - text_size.Y / 2);
+            front_graphic_pos = new Vector2(rectangle.Center.X, rectangle.Center.Y) - new Vector2(add_w + text_size.X, add_h) / 2;
+            textPosition = new Vector2(front_graphic_pos.X + add_w, rectangle.Center.Y - text_size.Y / 2);
             // Truncating to whole pixels keeps glyphs from blurring when drawn between pixels.
             textPosition.X = (int)textPosition.X;
             textPosition.Y = (int)textPosition.Y;
@@ -157,16 +156,16 @@ namespace GameStateManagementSample
             if (IsPressed)
             {
                 if (GraphicPressed != null)
-                    spriteBatch.Draw(GraphicPressed, ai, FillColor * Alpha);
+                    spriteBatch.Draw(GraphicPressed, rectangle, FillColor * Alpha);
                 else
-                    spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, ai, GraphicPressed1, FillColor * Alpha);
+                    spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, rectangle, GraphicPressed1, FillColor * Alpha);
             }
             else
             {
                 if (Graphic != null)
-                    spriteBatch.Draw(Graphic, ai, FillColor * Alpha);
+                    spriteBatch.Draw(Graphic, rectangle, FillColor * Alpha);
                 else
-                    spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, ai, Graphic1, FillColor * Alpha);
+                    spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, rectangle, Graphic1, FillColor * Alpha);
             }
             if (DrawText)
             {
@@ -181,33 +180,33 @@ namespace GameStateManagementSample
 
             if (IsActive)
             {
-                Vector2 active_graphic_pos = new Vector2(ai.X, ai.Y) + GraphicActiveShift;
+                Vector2 active_graphic_pos = new Vector2(rectangle.X, rectangle.Y) + GraphicActiveShift;
                 spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
             }
         }
 
         public override void Draw(SpriteBatch spriteBatch, SpriteSheet spriteSheet)
         {
-            // This overload rebuilds ai from Position and Size, while Draw(GameScreen) uses ai as
+            // This overload rebuilds rectangle from Position and Size, while Draw(GameScreen) uses rectangle as
             // last set.
-            ai = new Rectangle((int)Position.X, (int)Position.Y, (int)Size.X, (int)Size.Y);
+            rectangle = new Rectangle((int)Position.X, (int)Position.Y, (int)Size.X, (int)Size.Y);
             if (IsPressed)
             {
                 if (GraphicPressed != null)
-                    spriteBatch.Draw(GraphicPressed, ai, FillColor * Alpha);
+                    spriteBatch.Draw(GraphicPressed, rectangle, FillColor * Alpha);
                 else
-                    spriteBatch.Draw(spriteSheet.Texture, ai, GraphicPressed1, FillColor * Alpha);
+                    spriteBatch.Draw(spriteSheet.Texture, rectangle, GraphicPressed1, FillColor * Alpha);
             }
             else
             {
                 if (Graphic != null)
-                    spriteBatch.Draw(Graphic, ai, FillColor * Alpha);
+                    spriteBatch.Draw(Graphic, rectangle, FillColor * Alpha);
                 else
-                    spriteBatch.Draw(spriteSheet.Texture, ai, Graphic1, FillColor * Alpha);
+                    spriteBatch.Draw(spriteSheet.Texture, rectangle, Graphic1, FillColor * Alpha);
             }
             if (IsActive)
             {
-                Vector2 active_graphic_pos = new Vector2(ai.X, ai.Y) + GraphicActiveShift;
+                Vector2 active_graphic_pos = new Vector2(rectangle.X, rectangle.Y) + GraphicActiveShift;
                 spriteBatch.Draw(spriteSheet.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
             }
         }

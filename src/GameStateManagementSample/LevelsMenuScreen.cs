@@ -10,8 +10,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 #if __ANDROID__
 using Microsoft.Xna.Framework.Input;
-#else
-using Microsoft.Xna.Framework.GamerServices;
 #endif
 using GameStateManagement;
 using Effects;

@@ -7,7 +7,6 @@ using GameStateManagement;
 using System.Diagnostics;
 using Android.Content;
 using MyScreens;
-using Android.Media;
 
 
 namespace GameStateManagementSample
@@ -94,7 +93,7 @@ namespace GameStateManagementSample
 
             // For a screen 800 high the multiplier is (800 - 480) / 320 = 1, which puts the title
             // top at 1 * 55 + 55 = 110; a 480-high screen gives 0 and a top of 55.
-            float multiplier = (screen_size.Y - 480) / 320;
+            float multiplier = (CurrScreenSize.Y - 480) / 320;
 
             Vector2 TextShift = new Vector2(0, -3);
             Vector2 graphic_shift = new Vector2(-9 - 4, -10 - 1);
@@ -172,6 +171,7 @@ namespace GameStateManagementSample
             btn.TextShift = TextShift;
             btn.GraphicActiveShift = graphic_shift;
             btn.DrawText = true;
+            MenuButtons.Add(btn);
 
             main_title_texture = ScreenManager.MenuTexure.SourceRectangle("TowerInvadersInside");
             main_title_contour_texture = ScreenManager.MenuTexure.SourceRectangle("TowerInvadersContour");
@@ -180,7 +180,7 @@ namespace GameStateManagementSample
 
             hiscore = "total score: " + Main.Managers.ScoreManager.TotalScore();
             
-            right_shift = (int)screen_size.X - 10 - (int)menu_title.MeasureString(hiscore).X;
+            right_shift = (int)CurrScreenSize.X - 10 - (int)menu_title.MeasureString(hiscore).X;
             generator = new Random();
             title_textures = new List<Texture2D>();
             title_textures_color = new List<int>();
@@ -190,8 +190,8 @@ namespace GameStateManagementSample
 
             // The title is scaled to the full screen width; a 640-wide source on a 1280-wide
             // screen gives a scale of 2, so each 16-pixel tile is drawn 32 pixels wide.
-            title_scale = screen_size.X / (float)main_title_texture.Width;
-            title_start_pos = new Vector2((screen_size.X - main_title_texture.Width * title_scale) / 2, multiplier * 55 + 55);
+            title_scale = CurrScreenSize.X / (float)main_title_texture.Width;
+            title_start_pos = new Vector2((CurrScreenSize.X - main_title_texture.Width * title_scale) / 2, multiplier * 55 + 55);
 
             int x, y;
             x = 0; y = (int)title_start_pos.Y;
@@ -229,7 +229,7 @@ namespace GameStateManagementSample
 
             // The title is centred again using the measured width rather than the scaled texture
             // width used above.
-            title_start_pos = new Vector2((screen_size.X - total_dest_width1) / 2, multiplier * 55 + 55);
+            title_start_pos = new Vector2((CurrScreenSize.X - total_dest_width1) / 2, multiplier * 55 + 55);
             x = 0; y = (int)title_start_pos.Y;
             tx = xstep; ty = ystep;
             dx = (int)(xstep * title_scale);
@@ -335,7 +335,7 @@ namespace GameStateManagementSample
             TransitionX2 = new float[MenuButtons.Count];
             // Only the first entry is set; it holds the button's start position beyond the right
             // edge of the screen, past the width of all the buttons.
-            TransitionX2[0] = screen_size.X + (((MenuButtons.Count + 1 - 1) * ButtonWidth));
+            TransitionX2[0] = CurrScreenSize.X + (((MenuButtons.Count + 1 - 1) * ButtonWidth));
 
             // Level selection is opened through the loading screen. The other buttons push their
             // screen on top of this menu instead.

@@ -9,7 +9,7 @@ using System.Xml;
 
 using Main;
 using Main.Managers;
-using Main.Effects;
+using Effects;
 
 using SpriteSheetRuntime;
 

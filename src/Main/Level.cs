@@ -10,15 +10,14 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using GameStateManagement;
-using GameStateManagement.GameScreens;
 
 using Main.Managers;
 using Main.Towers;
 using Main.BackgroundObjects;
 using Main.Attacks;
 
-using Utils = Main.Managers.Utils;
-using UIButtons = Main.Managers.UIButtons;
+
+
 using System.IO.IsolatedStorage;
 using System.IO;
 using System.Xml;
@@ -679,7 +678,7 @@ namespace Main
                                     }
                                     else
                                         // Handle neutron attack
-                                        if (button_manager.ActiveButton == BooleanImageGameButtonType.NeutronBomb)
+                                        if (button_manager.ActiveButton == BooleanImageGameButtonType.NeutronAttack)
                                         {
                                             if (home_manager.LaunchNeutronAttack())
                                                 UsedSuperAttacks++;
@@ -897,7 +896,7 @@ namespace Main
                                         }
                                         else
                                             // Handle neutron attack
-                                            if (button_manager.ActiveButton == BooleanImageGameButtonType.NeutronBomb)
+                                            if (button_manager.ActiveButton == BooleanImageGameButtonType.NeutronAttack)
                                             {
                                                 if (home_manager.LaunchNeutronAttack())
                                                     UsedSuperAttacks++;

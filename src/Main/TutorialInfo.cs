@@ -90,7 +90,7 @@ namespace Main
                 max_width = (int)StaticText.MaxLineSize(title, StaticText.Level1()).X + 10;
                 max_height = (int)StaticText.MaxLineSize(title, StaticText.Level1()).Y; ;
                 GamepadPos = new Vector2((ScreenSize.X - Gamepad.Width - max_width - 20.0f) / 2.0f, (ScreenSize.Y - Gamepad.Height) / 2.0f) - new Vector2(50, 50);
-                if (SettingsManager.GameInput == InputType.OUYA)
+                if (SettingsManager.GameInput == InputMethod.GamePad)
                 {
                     pointer_name = "Cursor11";
                 }
@@ -116,7 +116,7 @@ namespace Main
                 max_width = (int)StaticText.MaxLineSize(title, StaticText.Level2()).X + 10;
                 max_height = (int)StaticText.MaxLineSize(title, StaticText.Level2()).Y; ;
                 GamepadPos = new Vector2((ScreenSize.X - Gamepad.Width - max_width - 20.0f) / 2.0f, (ScreenSize.Y - Gamepad.Height) / 2.0f) - new Vector2(50, 50);
-                if (SettingsManager.GameInput == InputType.OUYA)
+                if (SettingsManager.GameInput == InputMethod.GamePad)
                 {
                     pointer_name = "Cursor11";
                 }
@@ -143,7 +143,7 @@ namespace Main
                 max_height = (int)StaticText.MaxLineSize(title, StaticText.Level3()).Y; ;
                 GamepadPos = new Vector2((ScreenSize.X - Gamepad.Width - max_width - 20.0f) / 2.0f, (ScreenSize.Y - Gamepad.Height) / 2.0f) - new Vector2(50, 50);
                 animationFramesPerSecond = 2;
-                if (SettingsManager.GameInput == InputType.OUYA)
+                if (SettingsManager.GameInput == InputMethod.GamePad)
                 {
                     pointer_name = "Cursor21";
                 }
@@ -235,7 +235,7 @@ namespace Main
             // current pointer name.
             if (Level == 2 && CurrentAction==3)
             {
-                if (SettingsManager.GameInput == InputType.OUYA)
+                if (SettingsManager.GameInput == InputMethod.GamePad)
                 {
                     // This one-time setup is guarded by was_in. Without the guard, the delay and
                     // frame settings would be reset on every frame and the delayed animation could

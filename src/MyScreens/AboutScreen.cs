@@ -3,7 +3,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -11,9 +10,7 @@ using Microsoft.Xna.Framework.Media;
 
 using GameStateManagement;
 using GameStateManagementSample;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
-using System.Diagnostics;
 using SpriteSheetRuntime;
 using System.Xml.Linq;
 using System.Windows;
@@ -131,26 +128,26 @@ namespace MyScreens
                     bo,
                     27 + bo,
                     ViewRect.X - bo * 2,
-                    (int)cj.Y - 54 - bo * 2));
+                    (int)CurrScreenSize.Y - 54 - bo * 2));
                 // top
                 empty_space_rects.Add(new Rectangle(
                    ViewRect.X - bo,
                     27 + bo,
                     ViewRect.Width + bo * 2,
-                     (int)cj.Y - 27 - bo - ViewRect.Height - ((int)cj.Y - ViewRect.Height) / 2
+                     (int)CurrScreenSize.Y - 27 - bo - ViewRect.Height - ((int)CurrScreenSize.Y - ViewRect.Height) / 2
                     ));
                 // right
                 empty_space_rects.Add(new Rectangle(
                     ViewRect.X + ViewRect.Width + bo,
                     27 + bo,
-                    (int)cj.X - ViewRect.X - ViewRect.Width - bo * 2,
-                    (int)cj.Y - 54 - bo * 2));
+                    (int)CurrScreenSize.X - ViewRect.X - ViewRect.Width - bo * 2,
+                    (int)CurrScreenSize.Y - 54 - bo * 2));
                 // bottom
                 empty_space_rects.Add(new Rectangle(
                    ViewRect.X - bo,
                    ViewRect.Y + ViewRect.Height,
                     ViewRect.Width + bo * 2,
-                     (int)cj.Y - 27 - bo - ViewRect.Height - ((int)cj.Y - ViewRect.Height) / 2));
+                     (int)CurrScreenSize.Y - 27 - bo - ViewRect.Height - ((int)CurrScreenSize.Y - ViewRect.Height) / 2));
 
             }
         }

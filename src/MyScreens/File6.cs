@@ -49,5 +49,11 @@ namespace MyScreens {
     Coins3,
     Level,
     Ads,
+    Transform,
+    AOAttackTimes,
+    FOAttackTimes,
+    VOAttackTimes,
+    GFAttackTimes,
+    BHAttackTimes,
   }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -13,7 +12,6 @@ using Microsoft.Xna.Framework.Media;
 
 using GameStateManagement;
 using GameStateManagementSample;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
 using SpriteSheetRuntime;
 using System.Xml.Linq;
@@ -22,7 +20,6 @@ using System.Windows;
 using Main;
 using Main.Managers;
 using Main.Constants;
-using Main.Components;
 using GameStateManagementSample;
 namespace MyScreens
 {

@@ -180,7 +180,7 @@ namespace MyScreens
 
                 item = ScreenManager.MenuTexure.SourceRectangle("ScoreItem");
 
-                cj = SettingsManager.ScreenSize;
+                CurrScreenSize = SettingsManager.ScreenSize;
                 FullScreen = new Rectangle(0, 0, (int)SettingsManager.ScreenSize.X, (int)SettingsManager.ScreenSize.Y);
                 // The middle panel is centred horizontally and fills the height between the top
                 // and bottom frame pieces. For example, with a screen width of 800 and a

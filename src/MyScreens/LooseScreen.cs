@@ -121,7 +121,7 @@ namespace MyScreens
 
             // positions;
 
-            title_pos = new Vector2((ClientSize.X - title.Width) / 2, (MenuButtons[0].Position.Y - title.Height) / 2);
+            title_pos = new Vector2((CurrScreenSize.X - title.Width) / 2, (MenuButtons[0].Position.Y - title.Height) / 2);
             // Centre of the title at scale 1. Draw scales outward from this point, so the title
             // stays centred at any scale.
             title_center = title_pos + new Vector2(title.Width / 2, title.Height / 2);
@@ -141,9 +141,9 @@ namespace MyScreens
 
             TransitionX2 = new float[MenuButtons.Count];
             // The size is MenuButtons.Count, so the array must be rebuilt after the button list
-            // changes. With 3 buttons this is ClientSize.X + 3 * ButtonWidth, which puts the first
+            // changes. With 3 buttons this is CurrScreenSize.X + 3 * ButtonWidth, which puts the first
             // button off the right edge.
-            TransitionX2[0] = ClientSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
+            TransitionX2[0] = CurrScreenSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
 
 
             int current_level = Main.Managers.SettingsManager.CurrentLevel;
@@ -175,7 +175,7 @@ namespace MyScreens
 
 
             TransitionX2 = new float[MenuButtons.Count];
-            TransitionX2[0] = ClientSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
+            TransitionX2[0] = CurrScreenSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
 
 
             // The ContentManager is created but never used or disposed.
@@ -198,7 +198,7 @@ namespace MyScreens
 
 
             TransitionX2 = new float[MenuButtons.Count];
-            TransitionX2[0] = ClientSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
+            TransitionX2[0] = CurrScreenSize.X + (MenuButtons.Count + 1 - 1) * ButtonWidth;
 
 
             LoadingScreen.Load(ScreenManager, false, null, new PhoneMainMenuScreen());

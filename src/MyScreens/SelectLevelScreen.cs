@@ -7,9 +7,7 @@ using GameStateManagementSample;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
-using NKSpriteManager;
 using Main;
 using Main.Managers;
 namespace MyScreens

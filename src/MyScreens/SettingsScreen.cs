@@ -3,7 +3,6 @@ using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using GameStateManagementSample;
 using Main;
@@ -93,10 +92,10 @@ namespace MyScreens
 				// These four rectangles cover the regions around ViewRect left, above, right and
 				// below, with bo as a margin. The 27 and 54 values keep a 27 pixel band at the top
 				// and bottom of the screen out of them.
-				base.empty_space_rects.Add(new Rectangle(base.bo, 27 + base.bo, this.ViewRect.X - base.bo * 2, (int)base.cj.Y - 54 - base.bo * 2));
-				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X - base.bo, 27 + base.bo, this.ViewRect.Width + base.bo * 2, (int)base.cj.Y - 27 - base.bo - this.ViewRect.Height - ((int)base.cj.Y - this.ViewRect.Height) / 2));
-				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X + this.ViewRect.Width + base.bo, 27 + base.bo, (int)base.cj.X - this.ViewRect.X - this.ViewRect.Width - base.bo * 2, (int)base.cj.Y - 54 - base.bo * 2));
-				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X - base.bo, this.ViewRect.Y + this.ViewRect.Height, this.ViewRect.Width + base.bo * 2, (int)base.cj.Y - 27 - base.bo - this.ViewRect.Height - ((int)base.cj.Y - this.ViewRect.Height) / 2));
+				base.empty_space_rects.Add(new Rectangle(base.bo, 27 + base.bo, this.ViewRect.X - base.bo * 2, (int)base.CurrScreenSize.Y - 54 - base.bo * 2));
+				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X - base.bo, 27 + base.bo, this.ViewRect.Width + base.bo * 2, (int)base.CurrScreenSize.Y - 27 - base.bo - this.ViewRect.Height - ((int)base.CurrScreenSize.Y - this.ViewRect.Height) / 2));
+				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X + this.ViewRect.Width + base.bo, 27 + base.bo, (int)base.CurrScreenSize.X - this.ViewRect.X - this.ViewRect.Width - base.bo * 2, (int)base.CurrScreenSize.Y - 54 - base.bo * 2));
+				base.empty_space_rects.Add(new Rectangle(this.ViewRect.X - base.bo, this.ViewRect.Y + this.ViewRect.Height, this.ViewRect.Width + base.bo * 2, (int)base.CurrScreenSize.Y - 27 - base.bo - this.ViewRect.Height - ((int)base.CurrScreenSize.Y - this.ViewRect.Height) / 2));
 			}
 		}
 

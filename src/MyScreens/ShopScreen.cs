@@ -684,7 +684,7 @@ namespace MyScreens
 		{
 			SettingsManager.BuyLevelPack();
 
-			disable_add.Unlock();
+			full_game.Unlock();
 
 			UpdateShopData();
 		}
@@ -1324,8 +1324,8 @@ namespace MyScreens
 				// All layout derives from the screen size. bkg_middle is centred horizontally.
 				// Example: screen 1920 wide with a background 800 wide gives X = (1920 - 800) / 2
 				// = 560.
-				cj = SettingsManager.ScreenSize;
-				FullScreen = new Rectangle(0, 0, (int)cj.X, (int)cj.Y);
+				CurrScreenSize = SettingsManager.ScreenSize;
+				FullScreen = new Rectangle(0, 0, (int)CurrScreenSize.X, (int)CurrScreenSize.Y);
 
 				bkg_middle = new Rectangle((FullScreen.Width - background.Width) / 2, background_top.Height, background.Width, FullScreen.Height - background_bottom.Height - background_top.Height);
 				bkg_middle_t = new Rectangle(bkg_middle.X, bkg_middle.Y, background_t.Width, background_t.Height);
@@ -1406,10 +1406,10 @@ namespace MyScreens
 				end1 = DateTime.Now;
 
                 // Two bands to the left and right of the list, each inset by bo. They start 27 +
-                // bo from the top and are cj.Y - 54 - 2*bo high, which leaves 27 px top and
+                // bo from the top and are CurrScreenSize.Y - 54 - 2*bo high, which leaves 27 px top and
                 // bottom.
-                empty_space_rects.Add(new Rectangle(bo, 27 + bo, ViewRect.X - bo * 2, (int)cj.Y - 54 - bo * 2));
-                empty_space_rects.Add(new Rectangle(ViewRect.X + ViewRect.Width + bo, 27 + bo, (int)cj.X - ViewRect.X - ViewRect.Width - bo * 2, (int)cj.Y - 54 - bo * 2));
+                empty_space_rects.Add(new Rectangle(bo, 27 + bo, ViewRect.X - bo * 2, (int)CurrScreenSize.Y - 54 - bo * 2));
+                empty_space_rects.Add(new Rectangle(ViewRect.X + ViewRect.Width + bo, 27 + bo, (int)CurrScreenSize.X - ViewRect.X - ViewRect.Width - bo * 2, (int)CurrScreenSize.Y - 54 - bo * 2));
 
 			}
 

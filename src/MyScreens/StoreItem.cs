@@ -8,53 +8,6 @@ using SpriteSheetRuntime;
 
 namespace MyScreens
 {
-	/// <summary>
-	/// Coins is in-game currency and Money is real money. This choice sets the price format, colour
-	/// and icons.
-	/// </summary>
-	enum StoreItemMoneyType
-	{
-		Coins,
-		Money,
-	}
-
-	enum StoreItemType
-	{
-		Tutorial,
-		VAAttackTimes,	
-		AAAttackTimes,
-		FAAttackTimes,
-		PowerPack,
-		Coins1,
-		Coins2,
-		Coins3,
-		NBAttack1Times,
-		VesselInvincible,
-		VesselGetMoneyOnFire,
-		VesselGetMoneyOnKill,
-		Vessel5XCrit,
-		Vessel10Shield,
-		AmoebaEnergyLeech,
-		AmoebaShootAtHit,
-		AmoebaInvincibleFire,
-		AmoebaSeverSlowdown,
-		AmoebaShuffleChange,
-		FlareSlow15Powerup,
-		FlareFreezeOffense,
-		FlareTowerInvincible,
-		FlareSummonPurpleMonsters,
-		NovaSuperFast,
-		NovaAttackAll,
-		NovaCriticalFire,
-		NovaEliminator,
-		NovaSlowAll,
-		NovaFreeze,
-		VAAttackTimes5,
-		AAAttackTimes5,
-		FAAttackTimes5,
-		NBAttack1Times5,
-	}
-
 	class StoreItem
 	{
 		public static int Width = 640;
@@ -215,7 +168,7 @@ namespace MyScreens
 		static SpriteSheet SpriteSheet;
 
         public StoreItem(Rectangle icon, Rectangle icon_locked, string title, string details, float price, int quantity, StoreItemMoneyType mtype, StoreItemType type, 
-			bool active, bool canuse, int show_lock)
+			bool active, bool canuse, int show_lock = 0)
 		{
 			this.Icon = icon;
 			this.IconLocked = icon_locked;

@@ -3,27 +3,14 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 using GameStateManagement;
 using GameStateManagementSample;
 
 namespace MyScreens
 {
-    enum GameMessageType
-    {
-        Goal,
-        MTower, 
-        FTower, 
-        DTower,
-        GravityField,
-        BlackHole,
-        Quasar,
-        DeathStar
-    }
     /// <summary>
     /// This is a modal pop-up screen showing a title, an optional icon and description, inside a
     /// nine-slice frame with a single OK button.

@@ -1,4 +1,4 @@
-namespace UserInterfaceSample {
+namespace GameStateManagement {
   /// <summary>
   /// Values run in transition order, with Hidden as the final state.
   /// </summary>

@@ -32,7 +32,7 @@ namespace UserInterfaceSample
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
         }
 
-        public override void HandleInput(InputState input)
+        public override void HandleInput(GameTime gameTime, InputState input)
         {
             PlayerIndex unused;
             // A Back press from any player closes the screen. The root control still gets this
@@ -43,7 +43,7 @@ namespace UserInterfaceSample
             }
             RootControl.HandleInput(input);
             
-            base.HandleInput(input);
+            base.HandleInput(gameTime, input);
         }
     }
 }

@@ -1,8 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
-using Main.Particles;
-using Main.Particles.Emitters;
-using Main.Effects;
+using Particles;
+using Effects;
 using Main.Towers;
 using Main.Managers;
 using Microsoft.Xna.Framework.Graphics;

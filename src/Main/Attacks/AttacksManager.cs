@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using Main.Particles;
+using Particles;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Main.Towers;
-using Main.Particles.Emitters;
 using System;
-using Main.Effects;
 
 namespace Main.Attacks
 {

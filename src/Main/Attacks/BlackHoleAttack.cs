@@ -2,9 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Input;
 using Main.BackgroundObjects;
-using TowerInvaders;
 
 namespace Main.Attacks
 {

@@ -4,8 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Input;
-using TowerInvaders;
 using System.Xml;
 using Particles;
 using SpriteSheetRuntime;
@@ -149,7 +147,7 @@ namespace Main.BackgroundObjects
         { }
 
         //updates state of weapons and towers(harm and other affects) and return 0 -continue calculation, 1 - restart calculation
-        public virtual int UpdateWeapon(Main.Towers.Weapon balloon, int gf_index)
+        public virtual int UpdateWeapon(Main.Weapon balloon, int gf_index)
         {
             return 0;
         }

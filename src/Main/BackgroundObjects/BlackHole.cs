@@ -5,11 +5,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Input;
 using Effects;
 using System.Xml;
 using SpriteSheetRuntime;
-using Main.Tiles;
 
 namespace Main.BackgroundObjects
 {
@@ -390,7 +388,7 @@ namespace Main.BackgroundObjects
         /// centre or either side lobe loses (DamageDistnace - dist)/(DamageDistnace + 10) damage,
         /// clamped at 0.
         /// </summary>
-        public override int UpdateWeapon(Main.Towers.Weapon balloon, int gf_index)
+        public override int UpdateWeapon(Main.Weapon balloon, int gf_index)
         {
             if (balloon.Team == Team) 
                 return 1; //balloon was passed, continue calculation

@@ -1,4 +1,3 @@
-using Main.Shooters;
 using Main.Towers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using WorldConstructor;
 #if RELEASEDEBUG || MEASUREDEBUG
     using Main;
 #endif

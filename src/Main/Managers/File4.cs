@@ -6,6 +6,7 @@ namespace Main.Managers {
     Discret,
     Continuous,
     DiscretTap,
+    SlideUpDown,
   }
   /// <summary>
   /// None sits last, so the attack buttons keep values zero to twelve.

@@ -8,12 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 using GameStateManagement;
 
 using Main.Towers;
-using Main.Backgrounds;
 using Main.Attacks;
-using Main.Possesions;
-using Main.Sprites;
-using Main.States;
-using Main.Particles;
+using Particles;
 using Microsoft.Xna.Framework.Input;
 using Main.BackgroundObjects;
 
@@ -227,7 +223,7 @@ namespace Main.Managers
 
         public void Add(TowerType house_type, WeaponType weapon_type, int level, int myteam, int health, Vector2 pos)
         {
-            if (house_type == TowerType.MainBase)
+            if (house_type == TowerType.Normal)
             {
                 MainBase tmp = new MainBase(weapon_type, level, myteam, health);
                 tmp.Initialise(pos);
@@ -586,7 +582,7 @@ namespace Main.Managers
 
             for (int i = 0; i < weapon_manager.Count; i++)
             {
-                if (weapon_manager.Projectiles[i].State == WeaponStates.Normal || weapon_manager.Projectiles[i].State == WeaponStates.OutBullet)
+                if (weapon_manager.Projectiles[i].State == WeaponStates.Normal)
                     TowersTotalHealth[weapon_manager.Projectiles[i].Team] += weapon_manager.Projectiles[i].Damage;
             }
 
@@ -2453,7 +2449,7 @@ namespace Main.Managers
                             return 3;
                         }
                     }
-                    if (SettingsManager.GameInput == EditorControlSettings.Thumbstick)
+                    if (SettingsManager.GameInput == InputMethod.GamePad)
                     {
                         Towers[i].IsAttackSelected = true;
                         SendWeapon(i, 0);
@@ -2852,7 +2848,7 @@ namespace Main.Managers
                                 TutorialInfo.CurrentAction = 2;
                         }
 
-                        else if (button_manager.ActiveButtonTypeGamePad == BooleanImageGameButtonType.Neutron && button_manager.ActiveButtonGamePad.CanUse)
+                        else if (button_manager.ActiveButtonTypeGamePad == BooleanImageGameButtonType.NeutronAttack && button_manager.ActiveButtonGamePad.CanUse)
                         {
                             if (LaunchNeutronAttack())
                             {
@@ -2990,7 +2986,7 @@ namespace Main.Managers
                     }
                 }
 
-                else if (button_manager.ActiveButtonTypeGamePad == BooleanImageGameButtonType.Neutron && button_manager.ActiveButtonGamePad.CanUse)
+                else if (button_manager.ActiveButtonTypeGamePad == BooleanImageGameButtonType.NeutronAttack && button_manager.ActiveButtonGamePad.CanUse)
                 {
                     if (LaunchNeutronAttack())
                     {
@@ -4088,7 +4084,7 @@ namespace Main.Managers
             position.Y = (float)Math.Round(position.Y);
             // The start delay is one of 0, 200, 400, 600 or 800 ms, chosen at random.
             int times = generator.Next(0, 5) * 200;
-            if (house_type == TowerType.MainBase)
+            if (house_type == TowerType.Normal)
             {
                 MainBase tmp = new MainBase(weapon_type, level, team, health);
                 tmp.Initialise(position);

@@ -196,6 +196,7 @@ namespace Main.Managers
         public static string secret_key = "YOUR_SECRET_KEY";
         private static string response = "xml";
         private static string Platform = "O";
+        public static string ServerAddress = (Environment.GetEnvironmentVariable("TOWERWARS_SCORE_SERVER") ?? "http://highscores.example/").TrimEnd('/') + "/";
         public static string ScreenSize;
 
         private static MyScreens.HiScoreScreen HighScoreScreen = null;
@@ -222,7 +223,7 @@ namespace Main.Managers
             parameters["platform"] = Platform + ScreenSize;
             parameters["hash"] = hash;
 
-            var url = "http://highscores.example/addstat.php";
+            var url = ServerAddress + "addstat.php";
             var webRe = req.ProcessRequest(url, parameters);
 
             string result = await webRe;
@@ -284,7 +285,7 @@ namespace Main.Managers
                 parameters["plarform"] = Platform + ScreenSize;
 
                 parameters["hash"] = CalculateMD5Hash(SettingsManager.GUID + SettingsManager.Name + ScoreManager.secret_key);
-                var url = "http://highscores.example/getscore.php";
+                var url = ServerAddress + "getscore.php";
                 var webRe = req.ProcessRequest(url,parameters);
 
                 string result = await webRe;
@@ -354,7 +355,7 @@ namespace Main.Managers
                 parameters["score"] = TotalScore().ToString();
                 parameters["hash"] = CalculateMD5Hash(SettingsManager.GUID + TotalScore() + ScoreManager.secret_key);
 
-                var url = "http://highscores.example/addscore.php";
+                var url = ServerAddress + "addscore.php";
                 var webRe = req.ProcessRequest(url, parameters);
 
                 string result = await webRe;
@@ -382,7 +383,7 @@ namespace Main.Managers
         {
             string result = "";
 
-            string url = "http://highscores.example/getscores.php";
+            string url = ServerAddress + "getscores.php";
 
             ScoreRequests req = new ScoreRequests();
             req.RequestSuccessful += GetBestScore_RequestSuccessful;

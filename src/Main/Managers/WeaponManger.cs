@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Main.BackgroundObjects;
 using Main.Towers;
-using Main.Particles;
+using Particles;
 
 namespace Main.Managers
 {
@@ -401,7 +401,7 @@ namespace Main.Managers
                         // Взрыв снаряда при касании домика
                         this.particle_manager.AddProhectileProhectileCollision1(Projectiles[i]);
 
-                        if (Projectiles[i].Type == WeaponType.Default)
+                        if (Projectiles[i].Type == WeaponType.Normal)
                         {
                             Projectiles[i].DestinationTower.Health -= (int)Projectiles[i].Damage;
 

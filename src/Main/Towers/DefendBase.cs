@@ -1,4 +1,3 @@
-using Main.AI;
 using Main.Managers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Main.Managers;
-using Main.AI;
 
 namespace Main.Towers
 {
