@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
@@ -54,7 +55,7 @@ namespace TowerWars.Tests
 		// Runs frames until the answer has come back (the requests finish off the game thread).
 		void Until(Func<bool> done)
 		{
-			for (int i = 0; i < 250 && !done(); i++)
+			for (Stopwatch t = Stopwatch.StartNew(); t.ElapsedMilliseconds < 10000 && !done(); )
 			{
 				game.Frames(1);
 				Thread.Sleep(20);

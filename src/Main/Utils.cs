@@ -52,7 +52,7 @@ namespace Main
             // The score server counts as reachable when a TCP connection to it opens within a second.
             try
             {
-                return false; System.Uri server = new System.Uri(ScoreManager.ServerAddress);
+                System.Uri server = new System.Uri(ScoreManager.ServerAddress);
                 using (var client = new System.Net.Sockets.TcpClient())
                     return client.ConnectAsync(server.Host, server.Port).Wait(1000) && client.Connected;
             }

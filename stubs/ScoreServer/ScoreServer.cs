@@ -55,14 +55,18 @@ namespace ScoreServer
                 HttpListenerContext ctx;
                 try { ctx = listener.GetContext(); }
                 catch (Exception) { return; }       // listener closed
-                string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-                Console.WriteLine(ctx.Request.Url.AbsolutePath + " " + HttpUtility.UrlDecode(body));
-                string reply = Answer(ctx.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(body));
-                byte[] bytes = Encoding.UTF8.GetBytes(reply ?? "");
-                ctx.Response.StatusCode = reply == null ? 404 : 200;
-                ctx.Response.ContentType = "text/xml; charset=utf-8";
-                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                ctx.Response.Close();
+                try
+                {
+                    string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                    Console.WriteLine(ctx.Request.Url.AbsolutePath + " " + HttpUtility.UrlDecode(body));
+                    string reply = Answer(ctx.Request.Url.AbsolutePath, HttpUtility.ParseQueryString(body));
+                    byte[] bytes = Encoding.UTF8.GetBytes(reply ?? "");
+                    ctx.Response.StatusCode = reply == null ? 404 : 200;
+                    ctx.Response.ContentType = "text/xml; charset=utf-8";
+                    ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    ctx.Response.Close();
+                }
+                catch (Exception e) { Console.WriteLine(e.Message); }     // the client went away; keep serving
             }
         }
 

@@ -10,10 +10,9 @@ using Ouya.Console.Api;
 namespace Main.Screens
 {
 	/// <summary>
-	/// Pop-up for typing a promo code with the gamepad: up/down changes the character under the
-	/// cursor, left/right moves the cursor, select sends the code to the store and back cancels.
-	/// A refused code is shown in a MessageScreen. The look follows MessageScreen: a darkened
-	/// screen, a centred title and a row of ten "b" keys.
+	/// Pop-up for typing a promo code: up/down changes the character under the cursor, left/right
+	/// moves the cursor, letter and digit keys type directly. Select sends the code to the store,
+	/// back just closes. A refused code is shown in a MessageScreen. Looks like LeaderboardInput.
 	/// </summary>
 	class PromoCodeInput : GameScreen
 	{
@@ -41,7 +40,7 @@ namespace Main.Screens
 			down = new InputAction(new Buttons[] { Buttons.DPadDown, Buttons.LeftThumbstickDown }, new Keys[] { Keys.Down }, true);
 			left = new InputAction(new Buttons[] { Buttons.DPadLeft, Buttons.LeftThumbstickLeft }, new Keys[] { Keys.Left }, true);
 			right = new InputAction(new Buttons[] { Buttons.DPadRight, Buttons.LeftThumbstickRight }, new Keys[] { Keys.Right }, true);
-			select = new InputAction(new Buttons[] { Buttons.A, Buttons.Start }, new Keys[] { Keys.Enter, Keys.Space }, true);
+			select = new InputAction(new Buttons[] { Buttons.A, Buttons.Start }, new Keys[] { Keys.Enter }, true);
 			cancel = new InputAction(new Buttons[] { Buttons.B, Buttons.Back }, new Keys[] { Keys.Escape }, true);
 		}
 
@@ -86,6 +85,21 @@ namespace Main.Screens
 				cursor = Math.Max(cursor - 1, 0);
 			else if (right.Evaluate(input, ControllingPlayer, out player))
 				cursor = Math.Min(cursor + 1, code.Length - 1);
+
+			// Keys.Space, Keys.D0..D9 and Keys.A..Z have the codes of the characters they type.
+			for (Keys k = Keys.Space; k <= Keys.Z; k++)
+			{
+				if (Chars.IndexOf((char)k) >= 0 && input.IsNewKeyPress(k, ControllingPlayer, out player))
+				{
+					code[cursor] = (char)k;
+					cursor = Math.Min(cursor + 1, code.Length - 1);
+				}
+			}
+			if (input.IsNewKeyPress(Keys.Back, ControllingPlayer, out player))
+			{
+				cursor = Math.Max(cursor - 1, 0);
+				code[cursor] = ' ';
+			}
 		}
 
 		/// <summary>
@@ -123,21 +137,21 @@ namespace Main.Screens
 				spriteBatch.DrawString(ScreenManager.MessageTitleFont, c, new Vector2(dest.Center.X - size.X / 2, dest.Center.Y - size.Y / 2), text_color * TransitionAlpha);
 			}
 
-			// Button hints along the bottom edge, icons scaled to 27 px as in MessageScreen.
-			float x = 20;
-			x = DrawHint(button_select, "submit", x);
-			DrawHint(button_back, "cancel", x + 30);
+			string help = "up/down: letter   left/right: move";
+			Vector2 help_size = ScreenManager.MessageTextFont.MeasureString(help);
+			spriteBatch.DrawString(ScreenManager.MessageTextFont, help, new Vector2((ScreenSize.X - help_size.X) / 2, key_y + key_height + 20), Color.White * TransitionAlpha);
 
+			DrawHint(button_select, "submit", ScreenSize.X / 2 - 160);
+			DrawHint(button_back, "cancel", ScreenSize.X / 2 + 40);
 			spriteBatch.End();
 		}
 
-		float DrawHint(Rectangle icon, string text, float x)
+		// A gamepad button icon, 27 px tall like in MessageScreen, followed by its label.
+		void DrawHint(Rectangle icon, string text, float x)
 		{
-			float scale = 27 / (float)icon.Height;
+			float scale = 27f / icon.Height;
 			spriteBatch.Draw(ScreenManager.MenuTexure1.Texture, new Vector2(x, ScreenSize.Y - 27), icon, Color.White * TransitionAlpha, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
-			x += icon.Width * scale + 10;
-			spriteBatch.DrawString(menufont, text, new Vector2(x, ScreenSize.Y - 27), Color.White * TransitionAlpha);
-			return x + menufont.MeasureString(text).X;
+			spriteBatch.DrawString(menufont, text, new Vector2(x + icon.Width * scale + 10, ScreenSize.Y - 27), Color.White * TransitionAlpha);
 		}
 	}
 }
