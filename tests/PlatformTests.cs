@@ -77,18 +77,6 @@ namespace TowerWars.Tests
 		}
 
 		[Fact]
-		public void Debug()
-		{
-			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-			server.Start();
-			ScoreManager.ServerAddress = "http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/";
-			string r = Main.Utils.CheckInternet() + " ";
-			try { System.Uri u = new System.Uri(ScoreManager.ServerAddress); using (var c = new TcpClient()) r += (c.ConnectAsync(u.Host, u.Port).Wait(1000) && c.Connected); } catch (Exception e) { r += e.ToString(); }
-			r += " IL " + typeof(ScoreManager).Assembly.GetType("Main.Utils").GetMethod("CheckInternet").GetMethodBody().GetILAsByteArray().Length + " ";
-			Assert.Fail(r + ScoreManager.ServerAddress);
-		}
-
-		[Fact]
 		public void PaidPurchaseAddsThePacksGems()
 		{
 			OuyaFacade.AnswerPaid = true;

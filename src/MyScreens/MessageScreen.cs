@@ -59,7 +59,6 @@ namespace MyScreens
             TransitionOffTime = TimeSpan.FromSeconds(0.3);
 
 
-            // menuCancel is built but never read. HandleInput only checks gamepad button A.
             this.menuCancel
                 = new InputAction(new Buttons[3] { Buttons.A, Buttons.B, Buttons.Back }, new Keys[3] { Keys.Escape , Keys.Enter, Keys.Space }, true);
 
@@ -165,9 +164,9 @@ namespace MyScreens
         public override void HandleInput(GameTime gameTime, InputState input)
         {
 
-            // Only player index 0 is read. exit_called stops a held A button from calling OnCancel
-            // again on each frame while the screen transitions off.
-            if (input.CurrentGamePadStates[0].Buttons.A == Microsoft.Xna.Framework.Input.ButtonState.Pressed)
+            // exit_called stops OnCancel from being called again while the screen transitions off.
+            PlayerIndex player;
+            if (menuCancel.Evaluate(input, ControllingPlayer, out player))
                 if (!exit_called)
                 {
                     OnCancel();
