@@ -60,6 +60,13 @@ namespace TowerWars.Tests
 			var hm = LevelOf(gp).home_manager;
 			Action dump = () => log.WriteLine(string.Join(" | ", hm.Towers.Select(t => t.Team + ":" + t.Health)));
 			dump();
+			var swu = System.Diagnostics.Stopwatch.StartNew();
+			for (int i = 0; i < 10; i++) gp.Update(new GameTime(TimeSpan.FromSeconds(100), TimeSpan.FromMilliseconds(16)), false, false);
+			log.WriteLine("10 updates " + swu.ElapsedMilliseconds); swu.Restart();
+			for (int i = 0; i < 10; i++) gp.Draw(new GameTime(TimeSpan.FromSeconds(100), TimeSpan.FromMilliseconds(16)));
+			log.WriteLine("10 draws " + swu.ElapsedMilliseconds); swu.Restart();
+			for (int i = 0; i < 10; i++) game.Game.GraphicsDevice.Present();
+			log.WriteLine("10 present " + swu.ElapsedMilliseconds); swu.Restart();
 			var rt = new GamePadState(new Vector2(1, 0), Vector2.Zero, 0f, 1f, new Buttons[0]);
 			log.WriteLine("RT down? " + rt.IsButtonDown(Buttons.RightTrigger));
 			Hold(rt, 30);
