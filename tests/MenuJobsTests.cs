@@ -40,7 +40,7 @@ namespace TowerWars.Tests
 				if (file.Value == null) store.DeleteFile(file.Key);
 				else using (Stream s = store.OpenFile(file.Key, FileMode.Create)) s.Write(file.Value, 0, file.Value.Length);
 			SettingsManager.Load();
-			new ScoreManager(game.Game);
+			new ScoreManager(game.Game);	// its constructor rereads the saved scores
 
 			bool menuLeft = before.Any(s => s.IsExiting || !game.Screens.GetScreens().Contains(s));
 			foreach (GameScreen s in game.Screens.GetScreens())

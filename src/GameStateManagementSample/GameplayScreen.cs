@@ -481,10 +481,8 @@ namespace GameStateManagementSample
 
         public override void HandleInput(GameTime gameTime, InputState input)
         {
-            // Reads only the first gamepad, whatever ControllingPlayer is, and tests the held
-            // state rather than a new press.
-            if (input.CurrentGamePadStates[0].Buttons.Back == ButtonState.Pressed || input.CurrentGamePadStates[0].Buttons.Start == ButtonState.Pressed
-                || input.CurrentGamePadStates[0].Buttons.BigButton == ButtonState.Pressed || input.CurrentGamePadStates[0].Buttons.B == ButtonState.Pressed)
+            PlayerIndex player;
+            if (pauseAction.Evaluate(input, ControllingPlayer, out player))
             {
                 ScreenManager.AddScreen(new PhonePauseScreen(content, Level, elapsed_time / 1000), ControllingPlayer);
             }

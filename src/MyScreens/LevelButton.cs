@@ -7,7 +7,8 @@ namespace MyScreens
 {
 	/// <summary>
 	/// Level-select button. It starts locked and then shows only the locked image; once unlocked
-	/// it shows the level number and the level's best score.
+	/// it shows the level number and the level's best score, once the level has one (ScoreManager
+	/// gives -1 for a level not yet won).
 	/// </summary>
 	class LevelButton : ImageButton
 	{
@@ -42,6 +43,8 @@ namespace MyScreens
 			}
 
 			base.Draw(screen);
+			if (score < 0)
+				return;
 
 			string score_text = score.ToString();
 			Vector2 score_size = scoreFont.MeasureString(score_text);
