@@ -1,7 +1,7 @@
 // Stand-in for the game's score server (http://highscores.example/, the host ScoreManager posts to):
 // getscore.php, addscore.php and addstat.php, answering in the formats ScoreRequests/ScoreManager parse.
 // Run: dotnet run --project stubs/ScoreServer -- [port]   (default 8099), then start the game with
-// TOWERWARS_SCORE_SERVER=http://127.0.0.1:<port>/. The board and the statistics are kept in memory only.
+// SCORE_SERVER_ADDRESS=http://127.0.0.1:<port>/. The board and the statistics are kept in memory only.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

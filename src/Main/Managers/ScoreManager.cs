@@ -196,7 +196,7 @@ namespace Main.Managers
         public static string secret_key = "YOUR_SECRET_KEY";
         private static string response = "xml";
         private static string Platform = "O";
-        public static string ServerAddress = (Environment.GetEnvironmentVariable("TOWERWARS_SCORE_SERVER") ?? "http://highscores.example/").TrimEnd('/') + "/";
+        public static string ServerAddress = (Environment.GetEnvironmentVariable("SCORE_SERVER_ADDRESS") ?? "http://highscores.example/").TrimEnd('/') + "/";
         public static string ScreenSize;
 
         private static MyScreens.HiScoreScreen HighScoreScreen = null;
