@@ -327,11 +327,11 @@ namespace Main
 		internal bool IsPointIndide( Vector2 pos )
 		{
 			// Position is taken as the sprite centre, so the box is moved back by half a frame;
-			// the shift ignores scale.
+			// the shift follows scale.
 			Rectangle rect = new Rectangle( (int)Position.X, (int)Position.Y, (int)( FrameWidth * scale ), (int)( FrameHeight * scale ) );
 			//Vectoru rectangle'n korli sistemine aktarmak icin
-			rect.X -= FrameWidth / 2;
-			rect.Y -= FrameHeight / 2;
+			rect.X -= (int)( ( FrameWidth / 2 ) * scale );
+			rect.Y -= (int)( ( FrameHeight / 2 ) * scale );
 
 			return rect.Contains( (int)pos.X, (int)pos.Y );
 		}
