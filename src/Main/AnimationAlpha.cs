@@ -1,10 +1,11 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Main
 {
 	/// <summary>
-	/// Draws a whole texture and steps its colour alpha once per full cycle of frame_count frames.
+	/// Draws a whole texture and steps its colour alpha each frame from start to end alpha over frame_count frames.
 	/// </summary>
 	class AnimationAlpha
 	{
@@ -30,8 +31,10 @@ namespace Main
 		public int first_delay = 0;//frame lerin ilkinden önce belli bir süre bekle geç sonra frame geçişi yapsın
 
 		float step;
+		int start_alpha;
 		public void Initialize( Texture2D texture, Vector2 position, int start_alpha, int end_alpha, int frame_count, int frametime, Color color, float scale, bool looping )
 		{
+			this.start_alpha = start_alpha;
 
 
 			this.color = color;
@@ -48,7 +51,7 @@ namespace Main
 
 
 
-			// Per-cycle change in alpha: start 0, end 255 over 5 frames gives 51.
+			// Per-frame change in alpha: start 0, end 255 over 5 frames gives 51.
 			step = (float)(end_alpha - start_alpha) / (float)frame_count;
 			Looping = looping;
 
@@ -93,22 +96,16 @@ namespace Main
 
 				if (elapsed_time > frame_time)
 				{
-					current_frame++;
-
-
-					if (current_frame == frame_count)
+					if (current_frame < frame_count)
 					{
-						// The fraction is dropped, so a step of 51.9 adds 51; byte addition wraps
-						// past 255 instead of stopping at it.
-						int step_int = (int)step;
+						current_frame++;
+						// Alpha is computed from the start value, so the last frame lands exactly on end alpha.
+						color.A = (byte)( start_alpha + (int)Math.Round( step * current_frame ) );
 
-						color.A += (byte)step_int;
-						current_frame = 0;
-						// When not looping, the alpha changes only once before the overlay stops
-						// drawing.
-						if (Looping == false)
+						// When not looping, the end alpha is held and the overlay keeps drawing.
+						if (current_frame == frame_count && Looping)
 						{
-							Active = false;
+							current_frame = 0;
 						}
 
 					}
