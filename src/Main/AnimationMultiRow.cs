@@ -69,8 +69,9 @@ namespace Main
 			elapsed_time1 = 0;
 			current_frame = 0;
 			Active = true;
-			// The first frame is taken from the current row and frame, which Initialize does not
-			// reset, so a reused instance resumes there.
+			current_row = 0;
+			current_row_frame = 0;
+			// The first frame is taken from the first row, so a reused instance starts over.
 			source_rect = new Rectangle( sprite_strip_source[current_row].X + ( current_row_frame * FrameWidth ), sprite_strip_source[current_row].Y, FrameWidth, FrameHeight );
 		}
 
@@ -182,11 +183,11 @@ namespace Main
 		/// </summary>
 		internal bool IsPointIndide( Vector2 pos )
 		{
-			// Position is taken as the sprite centre; the half-frame shift ignores scale.
+			// Position is taken as the sprite centre; the half-frame shift follows scale.
 			Rectangle rect = new Rectangle( (int)Position.X, (int)Position.Y, (int)( FrameWidth * scale ), (int)( FrameHeight * scale ) );
 			//Vectoru rectangle'n korli sistemine aktarmak icin
-			rect.X -= FrameWidth / 2;
-			rect.Y -= FrameHeight / 2;
+			rect.X -= (int)( FrameWidth * scale / 2 );
+			rect.Y -= (int)( FrameHeight * scale / 2 );
 
 			return rect.Contains( (int)pos.X, (int)pos.Y );
 		}
