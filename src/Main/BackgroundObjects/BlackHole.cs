@@ -97,17 +97,16 @@ namespace Main.BackgroundObjects
                 float k = (float)Math.Floor(teams_ellapsed / Teams.Length);
                 float remainder = teams_ellapsed - k * Teams.Length;
 
-                float intra_time = weapon_travel_time + WeaponLaunchDelay + elapsed_time - k * TeamChangeTimeAvg;
+                float intra_time = weapon_travel_time + WeaponLaunchDelay + elapsed_time - teams_ellapsed * TeamChangeTimeAvg;
 
                 int[] current_teams = new int[Teams.Length];
                 current_teams[0] = Team;
+                int start_index = Array.IndexOf(Teams, Team);
                 for(int i = 1; i < Teams.Length; ++i)
                 {
-                    // This predicts the order by adding 1 modulo Teams.Length, starting from Team.
-                    // Update instead steps through the Teams array.
-                    current_teams[i] = current_teams[i - 1] + 1;
-                    if (current_teams[i] >= Teams.Length)
-                        current_teams[i] = 0;
+                    // This predicts the order by stepping through the Teams array from Team,
+                    // as Update does.
+                    current_teams[i] = Teams[(start_index + i) % Teams.Length];
                 }
 
                 if (current_teams[(int)remainder] == tower_team && intra_time > delay && intra_time < TeamChangeTimeAvg - delay)
@@ -474,8 +473,8 @@ namespace Main.BackgroundObjects
             //start delay time
             int start_delay_time = int.Parse(reader["StartDelayTime"]);
             //position
-            position.X = int.Parse(reader["X"]);
-            position.Y = int.Parse(reader["Y"]);
+            position.X = float.Parse(reader["X"]);
+            position.Y = float.Parse(reader["Y"]);
             // The saved position is in level coordinates and is rescaled to the current screen.
             position = StretchPos(position, level_screen_size);
 
