@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using System.Xml;
 
@@ -453,18 +454,15 @@ namespace Main.BackgroundObjects
             // ActiveTimeAvg; after that the slot is taken as pause or colour transition.
             float delta_t = t0 - P * TeamChangeTimeAvg;
 
-            // The predicted order starts at the current Team and counts up by one, wrapping to 0
-            // at Teams.Length. This only matches the real order when team values run 0..Length-1
-            // in sequence, and it ignores random selection.
+            // The predicted order starts at the current Team and follows the Teams array order,
+            // wrapping to index 0. It ignores random selection.
             int[] Teams_s = new int[Teams.Length];
+            int team_idx = Math.Max(0, Array.IndexOf(Teams, Team));
 
             Teams_s[0] = Team;
             for (int i = 1; i < Teams.Length; ++i)
             {
-                // Teams_s[i - 1] + 1 is a team value, not an index into Teams.
-                Teams_s[i] = Teams_s[i - 1] + 1;
-                if (Teams_s[i] >= Teams.Length)
-                    Teams_s[i] = 0;
+                Teams_s[i] = Teams[(team_idx + i) % Teams.Length];
             }
 
             int team = -1;
@@ -722,10 +720,9 @@ namespace Main.BackgroundObjects
             writer.WriteAttributeString("Converge", this.Converge.ToString());
             writer.WriteAttributeString("MaxRadius", this.MaxRadius.ToString());
             writer.WriteAttributeString("Time", this.Time.ToString());
-            // Position is saved as a float, but Load reads X and Y with int.Parse, so fractional
-            // or locale-formatted values fail to load.
-            writer.WriteAttributeString("X", this.Position.X.ToString());
-            writer.WriteAttributeString("Y", this.Position.Y.ToString());
+            // Position is saved as an invariant-culture float, and Load reads X and Y the same way.
+            writer.WriteAttributeString("X", this.Position.X.ToString(CultureInfo.InvariantCulture));
+            writer.WriteAttributeString("Y", this.Position.Y.ToString(CultureInfo.InvariantCulture));
 
             writer.WriteEndElement();
         }
@@ -750,8 +747,8 @@ namespace Main.BackgroundObjects
             int Converge = int.Parse(reader["Converge"]);
             int MaxRadius = int.Parse(reader["MaxRadius"]);
 
-            pos.X = int.Parse(reader["X"]);
-            pos.Y = int.Parse(reader["Y"]);
+            pos.X = float.Parse(reader["X"], CultureInfo.InvariantCulture);
+            pos.Y = float.Parse(reader["Y"], CultureInfo.InvariantCulture);
 
             // Scales the saved position to the current level screen size before it is used.
             pos = StretchPos(pos, level_screen_size);
