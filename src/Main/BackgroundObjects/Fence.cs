@@ -406,11 +406,11 @@ namespace Main.BackgroundObjects
 			for (int i = 0; i < size; i++)
 				teams[i] = int.Parse(reader["Team" + i]);
 			//Initial point
-			spoint.X = int.Parse(reader["SX"]);
-			spoint.Y = int.Parse(reader["SY"]);
+			spoint.X = float.Parse(reader["SX"]);
+			spoint.Y = float.Parse(reader["SY"]);
 			//Final point
-			epoint.X = int.Parse(reader["EX"]);
-			epoint.Y = int.Parse(reader["EY"]);
+			epoint.X = float.Parse(reader["EX"]);
+			epoint.Y = float.Parse(reader["EY"]);
 
 			// The saved points are rescaled to the level screen size before Initialise, so the
 			// swap and the outline use the stretched coordinates.
