@@ -373,7 +373,7 @@ namespace Main.BackgroundObjects
 
         /// <summary>
         /// Writes one attribute per team, Team0..TeamN-1, matching what Load reads. Width and
-        /// Height are written after stretching.
+        /// Height are written without the stretch, as Initialise applies it.
         /// </summary>
         public override void Save(XmlWriter writer)
         {
@@ -390,16 +390,16 @@ namespace Main.BackgroundObjects
             writer.WriteAttributeString("Time", Time.ToString());
             writer.WriteAttributeString("X", Position.X.ToString());
             writer.WriteAttributeString("Y", Position.Y.ToString());
-            writer.WriteAttributeString("Width", this.Width.ToString());
-            writer.WriteAttributeString("Height", Height.ToString());
+            writer.WriteAttributeString("Width", ((int)Math.Round(this.Width / Towers.Tower.StretchSpeed())).ToString());
+            writer.WriteAttributeString("Height", ((int)Math.Round(Height / Towers.Tower.StretchSpeed())).ToString());
 
 
             writer.WriteEndElement();
         }
 
         /// <summary>
-        /// Expects integer X, Y, Width and Height; a fractional value written by Save would make
-        /// int.Parse throw.
+        /// Expects integer Width and Height; X and Y may be fractional, as Save can write them
+        /// that way.
         /// </summary>
         public override void Load(XmlReader reader, Vector2 level_screen_size)
         {
@@ -414,8 +414,8 @@ namespace Main.BackgroundObjects
 
             int StartDelayTime = int.Parse(reader["StartDelayTime"]);
 
-            int x = int.Parse(reader["X"]);
-            int y = int.Parse(reader["Y"]);
+            float x = float.Parse(reader["X"]);
+            float y = float.Parse(reader["Y"]);
             Vector2 pos = new Vector2(x, y);
             pos = StretchPos(pos, level_screen_size);
 
