@@ -207,14 +207,12 @@ namespace Main.BackgroundObjects
             // Wrapping uses the width assigned above, so this.width must be set before this call.
             this.text = ParseText(text_font, text);
 
-            // A height of 0 means "size from the text". This takes the unwrapped text length
-            // divided by the width, minus 0.5, rounded, times the line height, plus 21. For
-            // example, a length of 300 at width 100 gives Math.Round(2.5), which rounds to 2 (to
-            // even). With 20-pixel lines that gives a height of 2 × 20 + 21 = 61.
+            // A height of 0 means "size from the text". This takes the measured height of the
+            // wrapped text, sentence breaks included, plus 21. For example, three 20-pixel
+            // lines give a height of 3 × 20 + 21 = 81.
             if (this.height == 0)
             {
-                this.height = (int)(Math.Round((((text_font.MeasureString(text)).Length() / width) - 0.5)) *
-                text_font.MeasureString(text).Y + 21);
+                this.height = (int)Math.Ceiling(text_font.MeasureString(this.text).Y + 21);
             }
 
             switch (rectangle_type)
@@ -521,12 +519,12 @@ namespace Main.BackgroundObjects
 
             string title = reader["Title"];
             string text = reader["Text"];
-            pos.X = int.Parse(reader["X"]);
-            pos.Y = int.Parse(reader["Y"]);
+            pos.X = float.Parse(reader["X"]);
+            pos.Y = float.Parse(reader["Y"]);
             try
             {
-                refpos.X = int.Parse(reader["REFX"]);
-                refpos.Y = int.Parse(reader["REFY"]);
+                refpos.X = float.Parse(reader["REFX"]);
+                refpos.Y = float.Parse(reader["REFY"]);
             }
             catch { }
 
