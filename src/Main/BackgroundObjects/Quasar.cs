@@ -515,10 +515,9 @@ namespace Main.BackgroundObjects
 
 			int vertical_ray_first = int.Parse(reader["VerticalRayIsFrist"]);
 			
-			// Coordinates are parsed as int, so fractional positions written by Save would fail to
-			// parse.
-			pos.X = int.Parse(reader["X"]);
-			pos.Y = int.Parse(reader["Y"]);
+			// Coordinates are parsed as float, so fractional positions written by Save are read back.
+			pos.X = float.Parse(reader["X"]);
+			pos.Y = float.Parse(reader["Y"]);
 
 			// Stored positions are in level-screen space and are stretched to the current screen.
 			pos = StretchPos(pos, level_screen_size);
