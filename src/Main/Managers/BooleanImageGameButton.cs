@@ -234,7 +234,7 @@ namespace Main.Managers
             }
 
             // A running SlideUpDown cooldown blocks taps even when the button is active.
-            if (CurrentRecoveryWaitTimer != 0)
+            if (TimerType == BooleanImageGameButtonTimerType.SlideUpDown && CurrentRecoveryWaitTimer != 0)
             {
                 return false;
             }
