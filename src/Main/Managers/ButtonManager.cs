@@ -589,7 +589,7 @@ namespace Main.Managers
             {
                 if(buttons[i].Type != BooleanImageGameButtonType.NuclearAttack && buttons[i].Type != BooleanImageGameButtonType.AsteroidAttackAll
                    && buttons[i].Type != BooleanImageGameButtonType.FreezeAttackAll && buttons[i].Type != BooleanImageGameButtonType.VirusAttackAll
-                   && buttons[i].Type != BooleanImageGameButtonType.BulletTime)
+                   && buttons[i].Type != BooleanImageGameButtonType.BulletTime && !buttons[i].AlwaysLocked)
                 {
                     writer.WriteStartElement("Button", "");
                     writer.WriteAttributeString(null, "Type", null, buttons[i].Type.ToString());
