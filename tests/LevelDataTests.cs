@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Main;
 using Main.BackgroundObjects;
@@ -40,6 +42,29 @@ namespace TowerWars.Tests
 			BackgroundObject hole = Assert.Single(level.bkgobj_manager.objects);
 			Assert.IsType<BlackHole>(hole);
 			Assert.Equal(640, hole.Position.X);
+		}
+
+		[Fact]
+		public void AnEnemyTeamUpgradesOncePerItsInterval()
+		{
+			Level level = Load(25);
+			Tower tower = level.home_manager.Towers.First(t => t.Team == 3);
+			GameTime interval = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(level.enemy_manager.GetTime(3)));
+			GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0));
+			int start = tower.Level;
+			tower.Health = 200;
+			tower.PossibleLevelUpdate = true;
+			level.home_manager.UpgradeEnemies4(interval, 3);
+			Assert.Equal(200 - tower.UpgradePrice, tower.Health);
+
+			for (int i = 0; i < 2000 && tower.Level == start; i++)
+				tower.Update(frame);
+			Assert.Equal(start + 1, tower.Level);
+			tower.Health = 200;
+			level.home_manager.UpgradeEnemies4(frame, 3);
+			Assert.Equal(200, tower.Health);
+			level.home_manager.UpgradeEnemies4(interval, 3);
+			Assert.Equal(200 - tower.UpgradePrice, tower.Health);
 		}
 
 		[Fact]

@@ -1132,6 +1132,7 @@ namespace Main.Managers
             elapsed_upgrade_time[CurrentTeam] += (int)game_time.ElapsedGameTime.TotalMilliseconds;
             if (elapsed_upgrade_time[CurrentTeam] < enemy_manager.GetTime(CurrentTeam) || enemy_manager.GetTime(CurrentTeam) == -1)
                 return;
+            elapsed_upgrade_time[CurrentTeam] = 0;
 
             List<Vector2> team_towers = new List<Vector2>();
             for (int i = 0; i < Count; i++)
@@ -1354,14 +1355,16 @@ namespace Main.Managers
                                 }
                     }
                     // The second pass repeats the same filter on the same list and keeps appending
-                    // to attack_list_same_teams. A tower accepted in the first pass can be added a
-                    // second time.
+                    // to attack_list_same_teams. A tower accepted in the first pass is skipped
+                    // here.
                     if (!sufficient_allies)
                     {
                         sufficient_allies = false;
 
                         for (int i = 0; i < attack_list_count.Count; i++)
                         {
+                            if (attack_list_same_teams.Contains(attack_list_count[i]))
+                                continue;
                             float max_health_relation = 2;
                             if (Towers[attack_list_count[i].start_ind].Type == TowerType.MoneyMaker)
                                 max_health_relation = 3;
@@ -2543,6 +2546,7 @@ namespace Main.Managers
                             }
 
                         TapTimer = 0;
+                        AttackIndex = i;
 
                     }
                 }
