@@ -36,7 +36,7 @@ namespace Main.Managers
 
         public void SetScore(int level, int score)
         {
-            scores[level] = score;
+            scores[level - 1] = score;
         }
         public static int LastUpdatedLevel = 0;
         public static int LastUpdatedScore = 0;
