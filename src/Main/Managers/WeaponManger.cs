@@ -177,18 +177,17 @@ namespace Main.Managers
                             // The lower index absorbs the higher one. After RemoveAt(j) the slot j
                             // is gone, so the inner loop breaks and the outer loop goes on at j-1.
                             Projectiles[i].Damage += Projectiles[j].Damage;
-                            // Unlike Remove, this RemoveAt leaves the pool and atacked_list
-                            // unchanged.
-                            Projectiles.RemoveAt(j);
+                            // Remove takes the shot off atacked_list and returns it to the pool.
+                            Remove(j);
                             break;
                         }
                         else
                         {
                             // Here i is above j, so removing i does not shift j and the inner scan
-                            // can keep going. Fused shots are dropped from the list without going
-                            // back to the pool and without being taken off atacked_list.
+                            // can keep going. Fused shots are taken off atacked_list and returned
+                            // to the pool.
                             Projectiles[j].Damage += Projectiles[i].Damage;
-                            Projectiles.RemoveAt(i);
+                            Remove(i);
                         }
                     }
                 }
