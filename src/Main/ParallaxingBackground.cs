@@ -22,9 +22,9 @@ namespace Main
             texture_name = texturePath;
             texture = content.Load<Texture2D>(texturePath);
             this.speed = speed;
-            // One more copy than fits on screen so a gap never shows while scrolling, e.g. screen
-            // 800 and width 256 gives 800/256+1 = 4 copies.
-            positions = new Vector2[ScreenSize / texture.Width + 1];
+            // One more copy than needed to cover the screen so a gap never shows while scrolling,
+            // e.g. screen 800 and width 256 gives ceil(800/256)+1 = 5 copies.
+            positions = new Vector2[(ScreenSize + texture.Width - 1) / texture.Width + 1];
             for (int i = 0; i < positions.Length; i++)
             {
                 positions[i] = new Vector2(i * texture.Width, 0);
