@@ -107,10 +107,11 @@ namespace Main
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
             request.Method = "POST";
             request.ContentType = "application/x-www-form-urlencoded";
-            this.postData = Encoding.UTF8.GetBytes(post_data);
+            byte[] data = Encoding.UTF8.GetBytes(post_data);
+            this.postData = data;
 
             //start the asynchronous operation
-            request.BeginGetRequestStream(ar => GetRequestStreamCallback(ar, postData), request);
+            request.BeginGetRequestStream(ar => GetRequestStreamCallback(ar, data), request);
 
             //keep the main thread from continuing while the asynchronous operation completes
             autoEvent.WaitOne();
