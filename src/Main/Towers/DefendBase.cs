@@ -99,7 +99,7 @@ namespace Main.Towers
         /// </summary>
         public float HealthLosses(int tower1_index, int tower2_index, float weapon_speed)
         {
-            if (DangerousPath == null)
+            if (DangerousPath == null || DangerousPath.Count < Level)
                 return 0f;
 
             float s = 0f;
@@ -224,9 +224,9 @@ namespace Main.Towers
             // Ring alpha swings between 0.6 and 1.1 with a period of 2π seconds.
             ring_alpha = ((float)Math.Sin(game_time.TotalGameTime.TotalSeconds)*0.5f + 0.5f) * 0.5f + 0.6f;
 
-            // A negative charge means it was just spent; it refills to Level only after
+            // A zero or negative charge means it was just spent; it refills to Level only after
             // DefendReactionTime has passed.
-            if (defend_weapon < 0)
+            if (defend_weapon <= 0)
             {
                 defend_elapsed_time += (int)(game_time.ElapsedGameTime.TotalMilliseconds);
                 if (defend_elapsed_time > DefendReactionTime)
