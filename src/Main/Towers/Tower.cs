@@ -263,7 +263,7 @@ namespace Main.Towers {
 		public bool IsInfected
 		{
 			get {
-				if( elapsed_money_time_limit > 0 )
+				if( elapsed_time_virus_limit > 0 )
 				{
 					return true;
 				}
