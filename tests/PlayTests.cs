@@ -151,6 +151,7 @@ namespace TowerWars.Tests
 			SettingsManager.UnlockSuperAttacks(3);	// fire asteroid and fire storm, as winning levels 2 and 3 gives
 			int storms = SettingsManager.AsteroidAttack;
 			GameplayScreen level = Start(1);
+			Assert.True(Field<int>(Field<TutorialInfo>(level, "tutorial_info"), "glow_size") > 0);	// the tutorial's glow is drawn this size
 			Until(() => game.Top is GameMessage);
 			Press(Buttons.A);
 			Until(() => game.Top == level);

@@ -160,6 +160,9 @@ namespace Main
             position = GamepadPos - new Vector2(26, 26);
             width = max_width + 20 + Gamepad.Width;
             height = Gamepad.Height;
+            pointer = SpriteSheet.SourceRectangle(pointer_name);
+            glow_index_init = SpriteSheet.GetIndex(pointer_name);
+            glowIndex = glow_index_init;
             glow_size = pointer.Width;
             SetBorderGraphic();
             SetBorderGraphicPos();
@@ -261,8 +264,8 @@ namespace Main
                 // the animated one.
                 glowIndex = SpriteSheet.GetIndex(pointer_name);
                 glow_index_init = SpriteSheet.GetIndex(pointer_name);
-                // The constructor reads pointer.Width for glow_size before this assignment has
-                // ever run, so glow_size keeps the width of an empty rectangle until this step.
+                // The constructor sets pointer and glow_size from the initial pointer name; this
+                // assignment keeps pointer in step with the current pointer name.
                 pointer = SpriteSheet.SourceRectangle(pointer_name);
               
 
