@@ -64,8 +64,8 @@ namespace Particles
             timeTillExplosion -= dt;
             if (timeTillExplosion < 0)
             {
-                // AddParticles replaces the particles array, so the earlier burst's particles are
-                // no longer updated or freed by this system.
+                // AddParticles replaces the particles array after handing the earlier burst's
+                // active particles back to the pool.
                 AddParticles(new Vector2(200, 400));
                 timeTillExplosion = TimeBetweenExplosions;
             }

@@ -58,8 +58,8 @@ namespace Particles
             if (timeTillPuff < 0)
             {
                 Vector2 where = new Vector2(200, 400);
-                // Each puff replaces the particles array, and the previous puff's particles are no
-                // longer tracked by this system.
+                // Each puff replaces the particles array after handing the previous puff's active
+                // particles back to the pool.
                 AddParticles(where);
                 timeTillPuff = TimeBetweenSmokePlumePuffs;
             }

@@ -173,8 +173,12 @@ namespace Particles
             //determine how many particles to create
              int numParticles = (int)MathHelper.Min(freeParticles.Count, RandomMath.Random.Next(minNumParticles, maxNumParticles));
 
-            // Replaces this system's array. Particles referenced by an earlier array are no longer
-            // tracked here.
+            // Replaces this system's array. Particles still active in an earlier array go back to
+            // the pool first.
+            if (particles != null)
+            {
+                ReleaseAllParticles();
+            }
             particles = new Particle[numParticles];
 
             //particlesnumber
@@ -208,6 +212,10 @@ namespace Particles
             // short.
             int numParticles = (int)MathHelper.Min(freeParticles.Count, particles_poses.Count);
 
+            if (particles != null)
+            {
+                ReleaseAllParticles();
+            }
             particles = new Particle[numParticles];
 
             //particlesnumber
@@ -233,6 +241,10 @@ namespace Particles
 
             int IndexPositions = 0;
 
+            if (particles != null)
+            {
+                ReleaseAllParticles();
+            }
             particles = new Particle[numParticles];
 
             //particlesnumber
@@ -338,6 +350,8 @@ namespace Particles
                     freeParticles.Enqueue(p);
                 }
             }
+            Array.Clear(particles, 0, particles.Length);
+            ActiveParticlesNum = 0;
         }
 
         /// <summary>
@@ -349,10 +363,16 @@ namespace Particles
             if (!Active) return;
 
             releaseTimer += elapsedTime;
-            // Particles made here are not stored in the particles array, so Update,
-            // ReleaseAllParticles and the draw methods never reach them.
+            // Particles made here go into a free slot of the particles array, so Update,
+            // ReleaseAllParticles and the draw methods reach them.
             while (releaseTimer >= releaseRate)
             {
+                int slot = FindFreeSlot();
+                if (slot < 0)
+                {
+                    return;
+                }
+
                 Particle p = GetNextParticle();
                 if (p == null)
                 {
@@ -360,8 +380,26 @@ namespace Particles
                 }
 
                 InitializeParticle(p, Position);
+                particles[slot] = p;
+                ActiveParticlesNum++;
                 releaseTimer -= releaseRate;
             }
+        }
+
+        private int FindFreeSlot()
+        {
+            if (particles == null)
+            {
+                return -1;
+            }
+            for (int i = 0; i < particles.Length; i++)
+            {
+                if (particles[i] == null || !particles[i].Active)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         public void Stop()
@@ -390,7 +428,7 @@ namespace Particles
 
             foreach (Particle p in particles)
             {
-                if (p.Active)
+                if (p != null && p.Active)
                 {
                     // Age is worked out but not used in drawing.
                     float age = p.TimeSinceStart / p.Lifetime;

@@ -16,8 +16,8 @@ namespace Particles
         {
 
             Position = position;
-            // Allocates an empty array only. Emitted particles go through GenerateParticles and
-            // are not stored in it.
+            // Allocates an empty array only. Emitted particles go through GenerateParticles into
+            // its free slots.
             InitParticles(position);
         }
 
