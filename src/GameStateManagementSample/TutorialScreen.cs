@@ -600,7 +600,7 @@ namespace GameStateManagementSample
             // is right-aligned to end at initial_pos + middle_text_size.
             float initial_pos = (float)Math.Round((double)(viewport.Width - whole_text_size) / 2);
             // The hint row sits 54 px above the bottom of the screen.
-            float ver_pos = (float)Math.Round((double)(float)(viewport.Height - 54));
+            float ver_pos = viewport.Height - 54;
 
             spriteBatch.Draw(ScreenManager.MenuTexure1.Texture, new Vector2(initial_pos + middle_text_size - middle_text_size, ver_pos), button_b, Color.White, 0.0f, Vector2.Zero, button_scale, SpriteEffects.None, 0.0f);
             spriteBatch.DrawString(bottom_button_font, back_text, new Vector2(initial_pos + middle_text_size - name_text_size, ver_pos), Color.White);
