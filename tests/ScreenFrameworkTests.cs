@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
 using GameStateManagement;
+using GameStateManagementSample;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -116,6 +118,29 @@ namespace TowerWars.Tests
 			Assert.False(held.Evaluate(input, PlayerIndex.One, out p));
 			Keyboard(input, Keys.Enter);
 			Assert.True(press.Evaluate(input, PlayerIndex.One, out p));
+		}
+
+		[Fact]
+		public void ActiveButtonDrawsTheActiveTextureItWasGiven()
+		{
+			GraphicsDevice device = game.Game.GraphicsDevice;
+			Texture2D plain = new Texture2D(device, 4, 4), active = new Texture2D(device, 4, 4);
+			plain.SetData(Enumerable.Repeat(Color.Black, 16).ToArray());
+			active.SetData(Enumerable.Repeat(Color.Red, 16).ToArray());
+			var button = new ImageButton(game.Screens, "", plain, plain, active) { FillColor = Color.White, Alpha = 1, IsActive = true };
+			button.Position = Vector2.Zero;
+
+			using (var target = new RenderTarget2D(device, 4, 4))
+			{
+				device.SetRenderTarget(target);
+				game.Screens.SpriteBatch.Begin();
+				button.Draw(game.Top);
+				game.Screens.SpriteBatch.End();
+				device.SetRenderTarget(null);
+				Color[] pixels = new Color[16];
+				target.GetData(pixels);
+				Assert.All(pixels, c => Assert.Equal(Color.Red, c));
+			}
 		}
 
 		[Fact]

@@ -174,14 +174,17 @@ namespace GameStateManagementSample
                 else
                     spriteBatch.DrawString(font, Text, textPosition + TextShift, TextColor * Alpha);
             }
-            // The front image is drawn every frame. An empty GraphicFront rectangle with
-            // SpriteBatch is taken as the whole texture.
+            // The front image is drawn every frame. An empty GraphicFront rectangle gives a
+            // zero-size sprite, so nothing shows.
             spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, front_graphic_pos + FrontGraphicShift, GraphicFront, FillColor * Alpha);
 
             if (IsActive)
             {
                 Vector2 active_graphic_pos = new Vector2(rectangle.X, rectangle.Y) + GraphicActiveShift;
-                spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
+                if (GraphicActive != null)
+                    spriteBatch.Draw(GraphicActive, active_graphic_pos, FillColor * Alpha);
+                else
+                    spriteBatch.Draw(screen.ScreenManager.MenuTexure.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
             }
         }
 
@@ -207,7 +210,10 @@ namespace GameStateManagementSample
             if (IsActive)
             {
                 Vector2 active_graphic_pos = new Vector2(rectangle.X, rectangle.Y) + GraphicActiveShift;
-                spriteBatch.Draw(spriteSheet.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
+                if (GraphicActive != null)
+                    spriteBatch.Draw(GraphicActive, active_graphic_pos, FillColor * Alpha);
+                else
+                    spriteBatch.Draw(spriteSheet.Texture, active_graphic_pos, GraphicActive1, FillColor * Alpha);
             }
         }
     }
