@@ -60,6 +60,20 @@ namespace TowerWars.Tests
 		}
 
 		[Fact]
+		public void SparksBurstOnceAndAreAllGoneWellBeforeTheirLifetimeEnds()
+		{
+			new ParticleManager();	// fills the particle pool
+			SparkEffect sparks = new SparkEffect(new Vector2(400, 300), Color.White, 1);
+			Assert.True(sparks.ActiveParticlesNum > 0);
+
+			// Every spark has faded after 1.25 s, and nothing is emitted after the burst.
+			for (int i = 0; i < 90; i++)
+				sparks.Update(Frame);
+			Assert.True(sparks.Active);
+			Assert.Equal(0, sparks.ActiveParticlesNum);
+		}
+
+		[Fact]
 		public void FireAsteroidFallsOntoItsTowerAndGoesInactive()
 		{
 			Tower tower = NewTower(new Vector2(400, 300));

@@ -108,5 +108,12 @@ namespace Particles
             }
             base.Update(gameTime);
         }
+
+        /// <summary>
+        /// Left empty so no particles are emitted beyond the constructor burst.
+        /// </summary>
+        public override void GenerateParticles(float elapsedTime)
+        {
+        }
     }
 }
