@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
 using Microsoft.Xna.Framework;
 using Main;
 using Main.Managers;
@@ -32,6 +34,7 @@ namespace TowerWars.Tests
 			string name = SettingsManager.Name, guid = SettingsManager.GUID;
 			bool pack = SettingsManager.LevelPackLocked;
 			InputMethod input = SettingsManager.GameInput;
+			Language language = SettingsManager.GameLanguage;
 			try
 			{
 				SettingsManager.Coins = 123;
@@ -39,6 +42,7 @@ namespace TowerWars.Tests
 				SettingsManager.Name = "rules";
 				SettingsManager.LevelPackLocked = false;
 				SettingsManager.GameInput = InputMethod.Touch;
+				SettingsManager.GameLanguage = Language.Ru;
 
 				new SettingsManager(game.Game); // starts from fresh data and loads settings.ti
 
@@ -53,6 +57,14 @@ namespace TowerWars.Tests
 				Assert.Equal(SettingsManager.GUIDLength, guid.Length);
 				Assert.Equal(41, SettingsManager.TotalLevelsNumber);
 				Assert.InRange(SettingsManager.TotalDemoLevelsNumber, 1, SettingsManager.TotalLevelsNumber - 1);
+				Assert.Equal(Language.Ru, SettingsManager.GameLanguage);
+
+				// A file saved before the language was written still loads, with the default language.
+				using (Stream s = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("settings.ti", FileMode.Open))
+					s.SetLength(s.Length - 4);
+				new SettingsManager(game.Game);
+				Assert.Equal(123, SettingsManager.Coins);
+				Assert.Equal(Language.En, SettingsManager.GameLanguage);
 			}
 			finally
 			{
@@ -61,6 +73,7 @@ namespace TowerWars.Tests
 				SettingsManager.Name = name;
 				SettingsManager.LevelPackLocked = pack;
 				SettingsManager.GameInput = input;
+				SettingsManager.GameLanguage = language;
 			}
 		}
 

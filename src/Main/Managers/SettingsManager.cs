@@ -1026,6 +1026,7 @@ namespace Main.Managers
                     writer.Write((int)DifficultyLevel);
                     writer.Write((int)GameInput);
                     writer.Write(ShowAds);
+                    writer.Write((int)GameLanguage);
 
                     //prevent opening 2 streams at the same time
                     writer.Close();
@@ -1139,6 +1140,9 @@ namespace Main.Managers
 			int input_method = reader.ReadInt32();
 			DataToSave.input_method = (InputMethod)input_method;
 			DataToSave.show_ads = reader.ReadBoolean();
+			// Files saved before the language was written end here and keep the default.
+			if (reader.BaseStream.Position < reader.BaseStream.Length)
+				DataToSave.language = (Language)reader.ReadInt32();
 		}
         #endregion
     }
